@@ -7,6 +7,7 @@ using Alvedor.bnNETServiceBasics.Extensions;
 using Alvedor.bnNETServiceBasics.Settings.Contracts;
 using Topshelf;
 using Topshelf.Autofac;
+using ServiceControl = bnNETWorkflowService.Infrastructure.ServiceControl;
 
 namespace bnNETWorkflowService;
 
