@@ -1,3 +1,4 @@
+using System.IO;
 using Alvedor.bnNETServiceBasics.Settings;
 using ALVEDOR.Logging;
 
@@ -14,10 +15,10 @@ namespace bnNETWorkflowService.Settings.ConfigEntrys
         public override void HandleMyConfiguration()
         {
             base.HandleMyConfiguration();
-            // Guarantees a trailing backslash so the path can be used as a prefix in the creation
-            // handler's Contains check.
-            if (!Value.EndsWith(@"\"))
-                Value += @"\";
+            // Guarantees a trailing directory separator so the path can be used as a prefix in the
+            // creation handler's Contains check.
+            if (!Value.EndsWith(Path.DirectorySeparatorChar))
+                Value += Path.DirectorySeparatorChar;
         }
     }
 }
