@@ -41,7 +41,7 @@ public class JobTests
         Assert.InRange(care.StartTimeUtc - DateTimeOffset.UtcNow, TimeSpan.Zero, TimeSpan.FromSeconds(3));
 
         Thread.Sleep(500); // the host waits for the signal once Start has returned
-        Process.Start("kill", $"-INT {Environment.ProcessId}")!.WaitForExit();
+        Process.Start("kill", $"-TERM {Environment.ProcessId}")!.WaitForExit();
         Assert.True(main.Join(TimeSpan.FromSeconds(10)));
         Assert.True(Logged("AlvedorWorkflowService wird beendet..."));
         WaitFor(() => scheduler.IsShutdown);
