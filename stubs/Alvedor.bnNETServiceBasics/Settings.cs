@@ -24,10 +24,11 @@ namespace Alvedor.bnNETServiceBasics.Settings
         protected string Read()
         {
             string text = ConfigurationManager.AppSettings[Name];
-            if (string.IsNullOrWhiteSpace(text) && IsObligatory)
-                throw new ConfigurationErrorsException($"Pflichteinstellung '{Name}' fehlt in der App.config");
             Logger.LogDebug($"{Name} = '{text}'");
-            return string.IsNullOrWhiteSpace(text) ? null : text;
+            if (!string.IsNullOrWhiteSpace(text)) return text;
+            if (IsObligatory)
+                throw new ConfigurationErrorsException($"Pflichteinstellung '{Name}' fehlt in der App.config");
+            return null;
         }
     }
 

@@ -56,7 +56,7 @@ internal static class TestService
 
     public static IContainer BuildContainer()
     {
-        Log.Logs.Clear();
+        ClearLog();
         return (IContainer)typeof(Program).GetMethod("BuildContainer", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, null);
     }
 
