@@ -71,11 +71,11 @@ namespace Topshelf
 
         private void Run<T>(T service, Func<T, HostControl, bool> started, Func<T, HostControl, bool> stopped)
         {
-            if (!started(service, this))
-                throw new InvalidOperationException("Start meldet einen Fehler");
             using var stop = new ManualResetEventSlim();
             using var sigint = PosixSignalRegistration.Create(PosixSignal.SIGINT, c => { c.Cancel = true; stop.Set(); });
             using var sigterm = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stop.Set(); });
+            if (!started(service, this))
+                throw new InvalidOperationException("Start meldet einen Fehler");
             stop.Wait();
             stopped(service, this);
         }
