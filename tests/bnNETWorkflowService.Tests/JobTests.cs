@@ -11,7 +11,6 @@ using bnNETWorkflowService.Infrastructure;
 using bnNETWorkflowService.Settings;
 using Quartz;
 using Quartz.Impl;
-using Quartz.Impl.Matchers;
 using Xunit;
 using static bnNETWorkflowService.Tests.TestService;
 
@@ -29,18 +28,18 @@ public class JobTests
         ClearLog();
         var main = new Thread(() => typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static)!
             .Invoke(null, new object[] { Array.Empty<string>() }));
+        var started = DateTimeOffset.UtcNow;
         main.Start();
         WaitFor(() => Logged("AlvedorWorkflowService wird gestartet..."));
         IScheduler scheduler = null;
         WaitFor(() => (scheduler = SchedulerRepository.Instance.Lookup("DefaultQuartzScheduler"))?.IsStarted == true);
 
-        var jobs = await scheduler.GetJobKeys(GroupMatcher<JobKey>.GroupEquals("AlvedorWorkflowService"));
-        Assert.Equal(3, jobs.Count);
+        // The service console and updater jobs run once at the start and leave the scheduler then.
+        WaitFor(() => Logged("Service-Konsole") && Logged("Update-Server"));
         var care = (ISimpleTrigger)(await scheduler.GetTriggersOfJob(new JobKey("FilewatcherCareJob", "AlvedorWorkflowService"))).Single();
         Assert.Equal(TimeSpan.FromSeconds(90), care.RepeatInterval);
-        Assert.InRange(care.StartTimeUtc - DateTimeOffset.UtcNow, TimeSpan.Zero, TimeSpan.FromSeconds(3));
+        Assert.InRange(care.StartTimeUtc, started.AddSeconds(3), DateTimeOffset.UtcNow.AddSeconds(3));
 
-        Thread.Sleep(500); // the host waits for the signal once Start has returned
         Process.Start("kill", $"-TERM {Environment.ProcessId}")!.WaitForExit();
         Assert.True(main.Join(TimeSpan.FromSeconds(10)));
         Assert.True(Logged("AlvedorWorkflowService wird beendet..."));
