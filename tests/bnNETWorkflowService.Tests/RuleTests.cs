@@ -82,4 +82,23 @@ public class RuleTests
         Assert.True(File.Exists(file));
         Assert.False(File.Exists(file + ".err"));
     }
+
+    [Fact]
+    public async Task FileStaysWhenTheComponentLacksTheReport()
+    {
+        string file = WriteXml(Path.Combine(NewFolder(), "export.xml"), Guid.NewGuid().ToString("N"));
+        string wrappers = Directory.CreateTempSubdirectory().FullName;
+        File.Copy(typeof(RuleTests).Assembly.Location, Path.Combine(wrappers, "bnNETWFlowEreignis.dll"));
+        SetConfig("WrapperPath", wrappers);
+        try
+        {
+            await BuildContainer().Resolve<AktivitaetenCreator>().EreignisAktivitaetenAusXmlErzeugenAsync(file);
+        }
+        finally
+        {
+            SetConfig("WrapperPath", null);
+        }
+        Assert.True(File.Exists(file));
+        Assert.False(Logged("Ereignis aus Xml erzeugt"));
+    }
 }

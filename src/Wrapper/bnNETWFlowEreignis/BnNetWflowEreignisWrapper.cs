@@ -65,9 +65,9 @@ namespace bnNETWorkflowService.Wrapper.bnNETWFlowEreignis
                 // Params must be filled before the call, because the same params instance is
                 // passed by reference and read during the invocation.
                 SetBnNetwFlowEreignisParams(ereignis);
-                // With a null method the invoke is skipped without error, and the success log
-                // below still runs.
-                myMethodInstance?.Invoke((object) _bnNetwFlowEreignis.WrappedInstance, parameters);
+                // Without that overload the call fails, so the event is not logged as created.
+                (myMethodInstance ?? throw new MissingMethodException(_bnNetwFlowEreignis.WrappedType.FullName, "EreignisMelden"))
+                    .Invoke((object) _bnNetwFlowEreignis.WrappedInstance, parameters);
             }
             catch (Exception ex)
             {
