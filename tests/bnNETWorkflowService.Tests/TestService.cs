@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -25,13 +26,16 @@ internal static class TestService
     /// </summary>
     public static readonly string Record = Path.Combine(AppContext.BaseDirectory, "bnNETWFlowEreignis.txt");
 
-    private static readonly MemoryTarget Log = new() { Layout = "${message}" };
+    /// <summary>
+    /// The log's messages; the service writes them from its own threads while a test reads them.
+    /// </summary>
+    private static readonly ConcurrentQueue<string> Log = new();
 
     static TestService()
     {
         // The logger sets NLog up when the first one is made; the test's target joins after that.
         new NLogLogger(nameof(TestService));
-        LogManager.Configuration.AddRuleForAllLevels(Log);
+        LogManager.Configuration.AddRuleForAllLevels(new MethodCallTarget(nameof(TestService), (e, _) => Log.Enqueue(e.FormattedMessage)));
         LogManager.ReconfigExistingLoggers();
     }
 
@@ -60,9 +64,9 @@ internal static class TestService
         return (IContainer)typeof(Program).GetMethod("BuildContainer", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, null);
     }
 
-    public static bool Logged(string part) => Log.Logs.ToArray().Any(l => l.Contains(part));
+    public static bool Logged(string part) => Log.Any(l => l.Contains(part));
 
-    public static void ClearLog() => Log.Logs.Clear();
+    public static void ClearLog() => Log.Clear();
 
     public static string Reported(string id) =>
         File.Exists(Record) ? File.ReadLines(Record).FirstOrDefault(l => l.StartsWith($"Ereignis={id};")) : null;
