@@ -64,7 +64,7 @@ internal class Program
         c.RegisterType<FilewatcherCareJob>();
         // One wrapper per lifetime scope, so every object resolved in a scope shares one wrapper.
         c.RegisterType<Wrapper.bnNETWFlowEreignis.BnNetWflowEreignisWrapper>().InstancePerLifetimeScope();
-        c.RegisterBasicAlvedorServiceInternals("AlvedorWorkflowService");
+        c.RegisterBasicAlvedorServiceInternals(TextKonstanten.ProgramName);
         c.RegisterUpdaterDependencies();
         c.RegisterServiceConsoleDependencies();
 

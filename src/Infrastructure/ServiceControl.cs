@@ -52,7 +52,7 @@ class ServiceControl : Topshelf.ServiceControl
         _sched.JobFactory = _jobFactory;
 
         IJobDetail jobDetail = JobBuilder.Create<FilewatcherCareJob>()
-            .WithIdentity("FilewatcherCareJob", "AlvedorWorkflowService")
+            .WithIdentity("FilewatcherCareJob", TextKonstanten.ProgramName)
             .Build();
 
         // First run after 3 seconds, then every FileWatcherCareIntervalSeconds, so the watcher
@@ -66,10 +66,10 @@ class ServiceControl : Topshelf.ServiceControl
 
         _sched.ScheduleJob(jobDetail, trigger);
 
-        _serviceConsoleDataServiceControl.Schedule(_sched, "AlvedorWorkflowService");
+        _serviceConsoleDataServiceControl.Schedule(_sched, TextKonstanten.ProgramName);
         // The updater job is scheduled synchronously so every job is registered before the
         // scheduler starts.
-        _updateServiceControl.ScheduleAsync(_sched, "AlvedorWorkflowService").Wait();
+        _updateServiceControl.ScheduleAsync(_sched, TextKonstanten.ProgramName).Wait();
 
         _sched.Start();
 
