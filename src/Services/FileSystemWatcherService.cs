@@ -17,7 +17,7 @@ internal class FileSystemWatcherService
     private readonly ILogger _logger;
     private readonly EDiSettings _eDiSettings;
     private FileSystemWatcher _fileSystemWatcher;
-    private const string FileExtensiion = @"xml";
+    private const string FileExtension = @"xml";
     private readonly AktivitaetenCreator _aktivitaetenCreator;
 
     public FileSystemWatcherService(ILogger iLogger, EDiSettings eDiSettings, AktivitaetenCreator aktivitaetenCreator)
@@ -113,7 +113,7 @@ internal class FileSystemWatcherService
 
         foreach (string xmlFile in xmlFiles)
         {
-            if(xmlFile.ToLower().EndsWith(FileExtensiion))
+            if(xmlFile.ToLower().EndsWith(FileExtension))
                 await _aktivitaetenCreator.EreignisAktivitaetenAusXmlErzeugenAsync(xmlFile);
         }
     }
