@@ -29,13 +29,13 @@ class ServiceControl : Topshelf.ServiceControl
     private IScheduler _sched;
 
     public ServiceControl(ILogger logger, IJobFactory jobFactory, IWindowsServiceSettings windowsServiceSettings
-                         , EDiSettings eDiSettingsSettings, ServiceConsoleDataServiceControl serviceConsoleDataServiceControl
+                         , EDiSettings eDiSettings, ServiceConsoleDataServiceControl serviceConsoleDataServiceControl
                          , UpdateServiceControl updateServiceControl)
     {
         _logger = logger;
         _jobFactory = jobFactory;
         _windowsServiceSettings = windowsServiceSettings;
-        _eDiSettings = eDiSettingsSettings;
+        _eDiSettings = eDiSettings;
         _serviceConsoleDataServiceControl = serviceConsoleDataServiceControl;
         _updateServiceControl = updateServiceControl;
     }
