@@ -53,9 +53,9 @@ namespace bnNETWorkflowService.Wrapper.bnNETWFlowEreignis
 
             // The overload is picked by exact signature (params type, string[]); GetMethod returns
             // null if no such overload exists.
-            var method = new[]
+            var parameterTypes = new[]
                 {_bnNetwFlowEreignisParams.WrappedType, typeof(string[])};
-            var myMethodInstance = _bnNetwFlowEreignis.WrappedType.GetMethod("EreignisMelden", method);
+            var myMethodInstance = _bnNetwFlowEreignis.WrappedType.GetMethod("EreignisMelden", parameterTypes);
             // Placeholders are turned into "Kuerzel=Wert" strings before the try block, so a null
             // Kuerzel or Wert fails here without the error log below.
             var parameters = new[]
