@@ -67,7 +67,7 @@ namespace bnNETWorkflowService.Wrapper.bnNETWFlowEreignis
                 SetBnNetwFlowEreignisParams(ereignis);
                 // Without that overload the call fails, so the event is not logged as created.
                 (myMethodInstance ?? throw new MissingMethodException(_bnNetwFlowEreignis.WrappedType.FullName, "EreignisMelden"))
-                    .Invoke((object) _bnNetwFlowEreignis.WrappedInstance, parameters);
+                    .Invoke(_bnNetwFlowEreignis.WrappedInstance, parameters);
             }
             catch (Exception ex)
             {
